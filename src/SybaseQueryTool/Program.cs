@@ -29,15 +29,12 @@ namespace SybaseQueryTool
                     string Query =   new StreamReader(file).ReadToEnd();
                     Console.WriteLine("For Query {0}", Path.GetFileNameWithoutExtension(file));
                     List<List<string>> results = ExecuteQuery(connection, Query, 3600);
-                    // Count includes the header row, so 10 data rows report 11.
-                    int count = results.Count;
+                    int count = results.Count - 1;
                     Console.WriteLine("Count: {0}", count);
                     WriteToCSV("./output/" + Path.GetFileNameWithoutExtension(file) + ".csv", results);
                     Console.WriteLine("Completed {0} ", Path.GetFileNameWithoutExtension(file));
                    stopWatch.Stop();
-                    // The rate uses whole-number arithmetic and is truncated, so 11 rows in 2500
-                    // ms prints 4 rows per second.
-                    Console.WriteLine("It took {0:0.00} seconds that is {1} rows per second", stopWatch.ElapsedMilliseconds / 1000.0, count * 1000 / stopWatch.ElapsedMilliseconds);
+                    Console.WriteLine("It took {0:0.00} seconds that is {1:0} rows per second", stopWatch.ElapsedMilliseconds / 1000.0, count / stopWatch.Elapsed.TotalSeconds);
                     Console.WriteLine("=============================================");
                 }
                 catch (AseException ae)
@@ -52,12 +49,8 @@ namespace SybaseQueryTool
             StreamWriter csvStream = new StreamWriter(filename);
             foreach (List<string> row in towrite)
             {
-                foreach (string column in row)
-                {
-                    // Every field, the last included, is followed by a comma, and values are
-                    // written as they are, unquoted.
-                    csvStream.Write(column + ",");
-                }
+                // Fields are separated by commas, and values are written as they are, unquoted.
+                csvStream.Write(String.Join(",", row));
                 // Rows end with a bare line feed whatever the platform.
                 csvStream.Write("\n");
             }
