@@ -2,7 +2,7 @@
 # Stand-in for the Sybase ASE server: a MariaDB server on 127.0.0.1:5025 with database bsddb
 # and user queryuser, as FilterCellSets expects. Running it again while the server is up does no harm.
 set -e
-data=${ASE_STANDIN_DATA:-/var/tmp/ase-standin}
+data=/var/tmp/ase-standin
 sock=$data/mariadb.sock
 if ! command -v mariadbd > /dev/null; then
     apt-get update
