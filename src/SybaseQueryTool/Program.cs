@@ -26,7 +26,7 @@ namespace SybaseQueryTool
                 try
                 {
                     var stopWatch = Stopwatch.StartNew();
-                    string Query =   new StreamReader(file).ReadToEnd();
+                    string Query =   File.ReadAllText(file);
                     Console.WriteLine("For Query {0}", Path.GetFileNameWithoutExtension(file));
                     List<List<string>> results = ExecuteQuery(connection, Query, 3600);
                     int count = results.Count - 1;
