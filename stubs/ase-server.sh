@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Stand-in for the Sybase ASE server: a MariaDB server on 127.0.0.1:5025 with database bsddb
-# and user queryuser, as FilterCellSets expects. Running it again while the server is up does no harm.
+# and user queryuser, as ExportQueries expects. Running it again while the server is up does no harm.
 set -e
 data=/var/tmp/ase-standin
 sock=$data/mariadb.sock

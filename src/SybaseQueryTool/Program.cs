@@ -11,11 +11,11 @@ namespace SybaseQueryTool
         {
           
             
-             FilterCellSets();
+             ExportQueries();
             Console.WriteLine("Press any key to continue...");
             Console.ReadKey();
         }
-        static void FilterCellSets()
+        static void ExportQueries()
         {
             string connection = MakeConnectionString("127.0.0.1", "5025", "queryuser", "<password>", "bsddb", "60");
             // Both folders are relative to the working directory, and "./output/" must already

@@ -5,12 +5,12 @@ using Xunit;
 
 namespace SybaseQueryTool.Tests
 {
-    // Runs the program's own FilterCellSets against the stand-in server started by stubs/ase-server.sh.
-    public class FilterCellSetsTests
+    // Runs the program's own ExportQueries against the stand-in server started by stubs/ase-server.sh.
+    public class ExportQueriesTests
     {
         readonly string folder = Directory.CreateTempSubdirectory().FullName;
 
-        // Writes each name and query pair to input/, runs FilterCellSets from the folder and returns what it printed.
+        // Writes each name and query pair to input/, runs ExportQueries from the folder and returns what it printed.
         string Run(params string[] namesAndQueries)
         {
             Directory.CreateDirectory(Path.Combine(folder, "input"));
@@ -27,7 +27,7 @@ namespace SybaseQueryTool.Tests
             try
             {
                 Type program = Type.GetType("SybaseQueryTool.Program, SybaseQueryTool");
-                program.GetMethod("FilterCellSets", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                program.GetMethod("ExportQueries", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             finally
             {
