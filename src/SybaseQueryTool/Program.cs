@@ -1,4 +1,4 @@
-  using System;
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -9,9 +9,7 @@ namespace SybaseQueryTool
     {
         static void Main(string[] args)
         {
-          
-            
-             ExportQueries();
+            ExportQueries();
             Console.WriteLine("Press any key to continue...");
             Console.ReadKey();
         }
@@ -26,14 +24,14 @@ namespace SybaseQueryTool
                 try
                 {
                     var stopWatch = Stopwatch.StartNew();
-                    string Query =   File.ReadAllText(file);
+                    string Query = File.ReadAllText(file);
                     Console.WriteLine("For Query {0}", Path.GetFileNameWithoutExtension(file));
                     List<List<string>> results = ExecuteQuery(connection, Query, 3600);
                     int count = results.Count - 1;
                     Console.WriteLine("Count: {0}", count);
                     WriteToCSV("./output/" + Path.GetFileNameWithoutExtension(file) + ".csv", results);
                     Console.WriteLine("Completed {0} ", Path.GetFileNameWithoutExtension(file));
-                   stopWatch.Stop();
+                    stopWatch.Stop();
                     Console.WriteLine("It took {0:0.00} seconds that is {1:0} rows per second", stopWatch.ElapsedMilliseconds / 1000.0, count / stopWatch.Elapsed.TotalSeconds);
                     Console.WriteLine("=============================================");
                 }
